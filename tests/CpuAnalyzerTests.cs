@@ -33,13 +33,17 @@ namespace Torritix.TechHub.Tests
             Assert.Equal("CPU0 CPU1 Cpu_total", string.Join(" ", result.Select(x => x.ItemId)));
             var cpu0 = result[0].Data;
             var usage = cpu0.LogicalProcessors.Single().UsageStatistics!;
-            Assert.Equal((50f, 0f, 25f, 50f), (usage.Maximum, usage.Minimum, usage.Average, cpu0.LogicalProcessors[0].AverageCpuUsed));
+            Assert.Equal((50f, 0f, 25f, 25f), (usage.Maximum, usage.Minimum, usage.Average, cpu0.LogicalProcessors[0].AverageCpuUsed));
             var total = result[2].Data;
             Assert.Equal((50f, 0f, 23.75f), (total.ThrottleStatistics!.Maximum, total.ThrottleStatistics.Minimum, total.ThrottleStatistics.Average));
             Assert.Equal((25f, 50f, 25f, 0f), (total.Throttle0InPct, total.Throttle1To25InPct, total.Throttle26To50InPct, total.Throttle51To75InPct));
             var cpu = total.TotalPhysicalProcessor!;
             Assert.Equal((45f, 30f, 15f, 10f), (cpu.C0StatePercentageAverage, cpu.C1StatePercentageAverage, cpu.C2StatePercentageAverage, cpu.C3StatePercentageAverage));
             Assert.Equal((50f, 0f, 50f), (cpu.Usage0InPct, cpu.Usage61To80InPct, cpu.Usage81To100InPct));
+
+            var cpus = Cpus.Append(Sample("CPU2", 0, new { })).Append(Sample("CPU3", 0, new { maxClockSpeedMHz = 3000 }));
+            var partial = Analyze("all", cpus, Samples.Append(Dynamic("CPU2", 0, 1500, 0)).Append(Dynamic("CPU3", 0, null, 0))).Last().Data;
+            Assert.Equal((23.75f, 25f), (partial.ThrottleStatistics!.Average, partial.Throttle0InPct));
         }
 
         /// <summary>Analyses one CPU, leaving out the sample after the window.</summary>

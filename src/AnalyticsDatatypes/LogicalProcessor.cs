@@ -11,7 +11,7 @@ namespace Torritix.TechHub.AnalyticsDatatypes
         /// <summary>Gets or sets the statistics of its usage, in percent.</summary>
         public NumericalStatistics? UsageStatistics { get; set; }
 
-        /// <summary>Gets or sets the share of samples in which it was not idle.</summary>
+        /// <summary>Gets or sets its average usage, in percent.</summary>
         public float? AverageCpuUsed { get; set; }
     }
 }

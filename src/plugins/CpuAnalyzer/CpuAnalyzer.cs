@@ -98,21 +98,24 @@ namespace Torritix.TechHub.Plugins
                 foreach (var pair in groupedStaticInfo.Keys)
                 {
                     var result = this.AnalyzeCpuByItemId(pair, groupedStaticInfo[pair], groupedDynamicData[pair]);
-                    throttlePctSum[0] = result.Throttle0InPct + throttlePctSum[0].GetValueOrDefault();
-                    throttlePctSum[1] = result.Throttle1To25InPct + throttlePctSum[1].GetValueOrDefault();
-                    throttlePctSum[2] = result.Throttle26To50InPct + throttlePctSum[2].GetValueOrDefault();
-                    throttlePctSum[3] = result.Throttle51To75InPct + throttlePctSum[3].GetValueOrDefault();
-                    throttlePctSum[4] = result.Throttle76To100InPct + throttlePctSum[4].GetValueOrDefault();
-                    totalThrottleStatus.Maximum = Math.Max(result.ThrottleStatistics.Maximum!.Value, totalThrottleStatus.Maximum!.Value);
-                    totalThrottleStatus.Minimum = Math.Min(result.ThrottleStatistics.Minimum!.Value, totalThrottleStatus.Minimum!.Value);
-                    totalThrottleStatus.Average = result.ThrottleStatistics.Average + totalThrottleStatus.Average.GetValueOrDefault();
+                    if (result.ThrottleStatistics != null)
+                    {
+                        throttlePctSum[0] = result.Throttle0InPct + throttlePctSum[0].GetValueOrDefault();
+                        throttlePctSum[1] = result.Throttle1To25InPct + throttlePctSum[1].GetValueOrDefault();
+                        throttlePctSum[2] = result.Throttle26To50InPct + throttlePctSum[2].GetValueOrDefault();
+                        throttlePctSum[3] = result.Throttle51To75InPct + throttlePctSum[3].GetValueOrDefault();
+                        throttlePctSum[4] = result.Throttle76To100InPct + throttlePctSum[4].GetValueOrDefault();
+                        totalThrottleStatus.Maximum = Math.Max(result.ThrottleStatistics.Maximum!.Value, totalThrottleStatus.Maximum!.Value);
+                        totalThrottleStatus.Minimum = Math.Min(result.ThrottleStatistics.Minimum!.Value, totalThrottleStatus.Minimum!.Value);
+                        totalThrottleStatus.Average = result.ThrottleStatistics.Average + totalThrottleStatus.Average.GetValueOrDefault();
+                    }
 
                     retData.Add(new AnalysisDatatypeItem<CpuAnalysis>(result, pair, DateTimeOffset.UtcNow));
                 }
 
                 var analysisResult = AnalyzeTotalCpu(TotalItemId, groupedDynamicData[TotalItemId]);
-                var allCpuCount = groupedStaticInfo.Keys.Count;
-                analysisResult.ThrottleStatistics = new NumericalStatistics()
+                var allCpuCount = retData.Count(x => x.Data.ThrottleStatistics != null);
+                analysisResult.ThrottleStatistics = allCpuCount == 0 ? null : new NumericalStatistics()
                 {
                     Maximum = totalThrottleStatus.Maximum,
                     Minimum = totalThrottleStatus.Minimum,
@@ -178,6 +181,11 @@ namespace Torritix.TechHub.Plugins
             throttleStatistics = NumericalMeasureHelper.ComputeStatistics(throttleList);
 
             allSampleCount = throttleList.Count;
+            if (allSampleCount == 0)
+            {
+                _log.Error($"no current clock speed of {itemId} is found in dynamic data, throttle analysis is skipped.");
+                return ret;
+            }
 
             ret.ThrottleStatistics = new NumericalStatistics()
             {
@@ -226,8 +234,7 @@ namespace Torritix.TechHub.Plugins
                 Average = (float?)statisticsResult.Average!.Value,
             };
 
-            int idleTimePct = statisticsResult.Distribution.ContainsKey(0) ? (statisticsResult.Distribution[0] * 100) / sampleCount : 0;
-            ret.AverageCpuUsed = (float?)(100 - idleTimePct);
+            ret.AverageCpuUsed = (float?)statisticsResult.Average;
 
             return ret;
         }
