@@ -226,7 +226,6 @@ namespace Torritix.TechHub.Plugins
             var statisticsResult = NumericalMeasureHelper.ComputeStatistics(
                 p.Select(p => p.PercentProcessorTime!.Value));
 
-            var sampleCount = p.Select(p => p.PercentProcessorTime).Count();
             ret.UsageStatistics = new NumericalStatistics()
             {
                 Maximum = statisticsResult.Max != null ? (float?)statisticsResult.Max : default,
