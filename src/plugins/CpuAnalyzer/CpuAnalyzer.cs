@@ -193,11 +193,11 @@ namespace Torritix.TechHub.Plugins
                 Minimum = throttleStatistics.Min,
                 Average = (float?)throttleStatistics.Average!.Value,
             };
-            ret.Throttle0InPct = (float?)(throttleStatistics.Distribution.CountAt(0) * 100f / allSampleCount);
-            ret.Throttle1To25InPct = (float?)(throttleStatistics.Distribution.SumInRange(1, 25) * 100f / allSampleCount);
-            ret.Throttle26To50InPct = (float?)(throttleStatistics.Distribution.SumInRange(26, 50) * 100f / allSampleCount);
-            ret.Throttle51To75InPct = (float?)(throttleStatistics.Distribution.SumInRange(51, 75) * 100f / allSampleCount);
-            ret.Throttle76To100InPct = (float?)(throttleStatistics.Distribution.SumInRange(76, 100) * 100f / allSampleCount);
+            ret.Throttle0InPct = throttleStatistics.Distribution.CountAt(0) * 100f / allSampleCount;
+            ret.Throttle1To25InPct = throttleStatistics.Distribution.SumInRange(1, 25) * 100f / allSampleCount;
+            ret.Throttle26To50InPct = throttleStatistics.Distribution.SumInRange(26, 50) * 100f / allSampleCount;
+            ret.Throttle51To75InPct = throttleStatistics.Distribution.SumInRange(51, 75) * 100f / allSampleCount;
+            ret.Throttle76To100InPct = throttleStatistics.Distribution.SumInRange(76, 100) * 100f / allSampleCount;
 
             return ret;
         }
@@ -256,12 +256,12 @@ namespace Torritix.TechHub.Plugins
                 Average = (float?)statisticsResult.Average!.Value,
             };
 
-            ret.Usage0InPct = (float?)(statisticsResult.Distribution.CountAt(0) * 100f / sampleCount);
-            ret.Usage1To20InPct = (float?)(statisticsResult.Distribution.SumInRange(1, 20) * 100f / sampleCount);
-            ret.Usage21To40InPct = (float?)(statisticsResult.Distribution.SumInRange(21, 40) * 100f / sampleCount);
-            ret.Usage41To60InPct = (float?)(statisticsResult.Distribution.SumInRange(41, 60) * 100f / sampleCount);
-            ret.Usage61To80InPct = (float?)(statisticsResult.Distribution.SumInRange(61, 80) * 100f / sampleCount);
-            ret.Usage81To100InPct = (float?)(statisticsResult.Distribution.SumInRange(81, 100) * 100f / sampleCount);
+            ret.Usage0InPct = statisticsResult.Distribution.CountAt(0) * 100f / sampleCount;
+            ret.Usage1To20InPct = statisticsResult.Distribution.SumInRange(1, 20) * 100f / sampleCount;
+            ret.Usage21To40InPct = statisticsResult.Distribution.SumInRange(21, 40) * 100f / sampleCount;
+            ret.Usage41To60InPct = statisticsResult.Distribution.SumInRange(41, 60) * 100f / sampleCount;
+            ret.Usage61To80InPct = statisticsResult.Distribution.SumInRange(61, 80) * 100f / sampleCount;
+            ret.Usage81To100InPct = statisticsResult.Distribution.SumInRange(81, 100) * 100f / sampleCount;
 
             return ret;
         }
