@@ -176,11 +176,9 @@ namespace Torritix.TechHub.Plugins
             List<int> throttleList = new List<int>();
             throttleList.AddRange(from x in dynamicData where x.Data.CurrentClockSpeedMHz.HasValue
                                   select Throttle(x.Data.CurrentClockSpeedMHz.Value, maxClockSpeedMHz.Value));
-            NumericalMeasureHelper.StatisticsResult<int> throttleStatistics;
-            int allSampleCount;
-            throttleStatistics = NumericalMeasureHelper.ComputeStatistics(throttleList);
+            var throttleStatistics = NumericalMeasureHelper.ComputeStatistics(throttleList);
 
-            allSampleCount = throttleList.Count;
+            var allSampleCount = throttleList.Count;
             if (allSampleCount == 0)
             {
                 _log.Error($"no current clock speed of {itemId} is found in dynamic data, throttle analysis is skipped.");
