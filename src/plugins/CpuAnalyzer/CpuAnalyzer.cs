@@ -77,7 +77,7 @@ namespace Torritix.TechHub.Plugins
             }
 
             var retData = new List<AnalysisDatatypeItem<CpuAnalysis>>();
-            var TotalItemId = new ItemId("Cpu_total");
+            var totalItemId = new ItemId("Cpu_total");
             var throttlePctSum = new float?[]
                 {
                 default,
@@ -86,7 +86,7 @@ namespace Torritix.TechHub.Plugins
                 default,
                 default,
                 };
-            var totalThrottleStatus = new NumericalStatistics()
+            var totalThrottleStatistics = new NumericalStatistics()
                 {
                     Maximum = float.MinValue,
                     Minimum = float.MaxValue,
@@ -95,9 +95,9 @@ namespace Torritix.TechHub.Plugins
 
             if (itemId.IsAll)
             {
-                foreach (var pair in groupedStaticInfo.Keys)
+                foreach (var cpuItemId in groupedStaticInfo.Keys)
                 {
-                    var result = this.AnalyzeCpuByItemId(pair, groupedStaticInfo[pair], groupedDynamicData[pair]);
+                    var result = this.AnalyzeCpuByItemId(cpuItemId, groupedStaticInfo[cpuItemId], groupedDynamicData[cpuItemId]);
                     if (result.ThrottleStatistics != null)
                     {
                         throttlePctSum[0] = result.Throttle0InPct + throttlePctSum[0].GetValueOrDefault();
@@ -105,28 +105,28 @@ namespace Torritix.TechHub.Plugins
                         throttlePctSum[2] = result.Throttle26To50InPct + throttlePctSum[2].GetValueOrDefault();
                         throttlePctSum[3] = result.Throttle51To75InPct + throttlePctSum[3].GetValueOrDefault();
                         throttlePctSum[4] = result.Throttle76To100InPct + throttlePctSum[4].GetValueOrDefault();
-                        totalThrottleStatus.Maximum = Math.Max(result.ThrottleStatistics.Maximum!.Value, totalThrottleStatus.Maximum!.Value);
-                        totalThrottleStatus.Minimum = Math.Min(result.ThrottleStatistics.Minimum!.Value, totalThrottleStatus.Minimum!.Value);
-                        totalThrottleStatus.Average = result.ThrottleStatistics.Average + totalThrottleStatus.Average.GetValueOrDefault();
+                        totalThrottleStatistics.Maximum = Math.Max(result.ThrottleStatistics.Maximum!.Value, totalThrottleStatistics.Maximum!.Value);
+                        totalThrottleStatistics.Minimum = Math.Min(result.ThrottleStatistics.Minimum!.Value, totalThrottleStatistics.Minimum!.Value);
+                        totalThrottleStatistics.Average = result.ThrottleStatistics.Average + totalThrottleStatistics.Average.GetValueOrDefault();
                     }
 
-                    retData.Add(new AnalysisDatatypeItem<CpuAnalysis>(result, pair, DateTimeOffset.UtcNow));
+                    retData.Add(new AnalysisDatatypeItem<CpuAnalysis>(result, cpuItemId, DateTimeOffset.UtcNow));
                 }
 
-                var analysisResult = AnalyzeTotalCpu(TotalItemId, groupedDynamicData[TotalItemId]);
+                var analysisResult = AnalyzeTotalCpu(totalItemId, groupedDynamicData[totalItemId]);
                 var allCpuCount = retData.Count(x => x.Data.ThrottleStatistics != null);
                 analysisResult.ThrottleStatistics = allCpuCount == 0 ? null : new NumericalStatistics()
                 {
-                    Maximum = totalThrottleStatus.Maximum,
-                    Minimum = totalThrottleStatus.Minimum,
-                    Average = totalThrottleStatus.Average / allCpuCount,
+                    Maximum = totalThrottleStatistics.Maximum,
+                    Minimum = totalThrottleStatistics.Minimum,
+                    Average = totalThrottleStatistics.Average / allCpuCount,
                 };
                 analysisResult.Throttle0InPct = throttlePctSum[0] / allCpuCount;
                 analysisResult.Throttle1To25InPct = throttlePctSum[1] / allCpuCount;
                 analysisResult.Throttle26To50InPct = throttlePctSum[2] / allCpuCount;
                 analysisResult.Throttle51To75InPct = throttlePctSum[3] / allCpuCount;
                 analysisResult.Throttle76To100InPct = throttlePctSum[4] / allCpuCount;
-                retData.Add(new AnalysisDatatypeItem<CpuAnalysis>(analysisResult, TotalItemId, DateTimeOffset.UtcNow));
+                retData.Add(new AnalysisDatatypeItem<CpuAnalysis>(analysisResult, totalItemId, DateTimeOffset.UtcNow));
                 return retData;
             }
             else
