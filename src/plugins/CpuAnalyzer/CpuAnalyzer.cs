@@ -215,14 +215,14 @@ namespace Torritix.TechHub.Plugins
 
         private static LogicalProcessor GenerateLogicalProcessorAnalysis(
             string name,
-            IEnumerable<ProcessorPerformance> p)
+            IEnumerable<ProcessorPerformance> processors)
         {
             var ret = new LogicalProcessor()
             {
                 Name = name,
             };
             var statisticsResult = NumericalMeasureHelper.ComputeStatistics(
-                p.Select(p => p.PercentProcessorTime!.Value));
+                processors.Select(p => p.PercentProcessorTime!.Value));
 
             ret.UsageStatistics = new NumericalStatistics()
             {
@@ -236,17 +236,17 @@ namespace Torritix.TechHub.Plugins
             return ret;
         }
 
-        private static TotalPhysicalProcessor GenerateTotalPhysicalProcessorAnalysis(IEnumerable<ProcessorPerformance> p)
+        private static TotalPhysicalProcessor GenerateTotalPhysicalProcessorAnalysis(IEnumerable<ProcessorPerformance> processors)
         {
             var ret = new TotalPhysicalProcessor();
-            ret.C1StatePercentageAverage = (float?)NumericalMeasureHelper.ComputeStatistics(p.Select(p => p.PercentC1Time!.Value).DefaultIfEmpty(), false, false, true, false, false, false).Average;
-            ret.C2StatePercentageAverage = (float?)NumericalMeasureHelper.ComputeStatistics(p.Select(p => p.PercentC2Time!.Value).DefaultIfEmpty(), false, false, true, false, false, false).Average;
-            ret.C3StatePercentageAverage = (float?)NumericalMeasureHelper.ComputeStatistics(p.Select(p => p.PercentC3Time!.Value).DefaultIfEmpty(), false, false, true, false, false, false).Average;
+            ret.C1StatePercentageAverage = (float?)NumericalMeasureHelper.ComputeStatistics(processors.Select(p => p.PercentC1Time!.Value).DefaultIfEmpty(), false, false, true, false, false, false).Average;
+            ret.C2StatePercentageAverage = (float?)NumericalMeasureHelper.ComputeStatistics(processors.Select(p => p.PercentC2Time!.Value).DefaultIfEmpty(), false, false, true, false, false, false).Average;
+            ret.C3StatePercentageAverage = (float?)NumericalMeasureHelper.ComputeStatistics(processors.Select(p => p.PercentC3Time!.Value).DefaultIfEmpty(), false, false, true, false, false, false).Average;
             ret.C0StatePercentageAverage = 100.0f - ret.C1StatePercentageAverage - ret.C2StatePercentageAverage - ret.C3StatePercentageAverage;
             var statisticsResult = NumericalMeasureHelper.ComputeStatistics(
-       p.Select(p => p.PercentProcessorTime!.Value));
+                processors.Select(p => p.PercentProcessorTime!.Value));
 
-            var sampleCount = p.Select(p => p.PercentProcessorTime).Count();
+            var sampleCount = processors.Select(p => p.PercentProcessorTime).Count();
             ret.UsageStatistics = new NumericalStatistics()
             {
                 Maximum = statisticsResult.Max != null ? (float?)statisticsResult.Max : default,
